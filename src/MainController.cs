@@ -563,8 +563,8 @@ public class MainController : MonoBehaviour {
 		}
 		bool isFinish = false;
 		bool isNoMove = IsNoMoreMove (out isFinish, out list_item);
-		// Keeps reshuffling until a pair is joinable; each reshuffle costs a life.
-		while (isNoMove && !isFinish) {
+		// Keeps reshuffling until a pair is joinable or the game is over; each reshuffle costs a life.
+		while (isNoMove && !isFinish && !UI_GameOver.activeSelf) {
 			MixingTable ();
 			yield return new WaitForSeconds (0.4f);
 			isNoMove = IsNoMoreMove (out isFinish, out list_item);
@@ -775,6 +775,7 @@ public class MainController : MonoBehaviour {
             UI_GameOver.SetActive(true);
             SoundManager.Instance.music.loop = false;
             SoundManager.Instance.PlayMusic(4);
+            return;
         }
         SoundManager.Instance.PlaySFX(5);
 		maxLife = PlayerPrefs.GetInt ("life") - 1;

@@ -1,0 +1,7 @@
+public enum CURRENT_WAY {
+	NULL,
+	RIGHT,
+	LEFT,
+	UP,
+	DOWN
+}
