@@ -306,8 +306,8 @@ public class GameTests
     [Fact]
     public void GencodeWritesTheStartAppDataFile()
     {
-        string before = Directory.GetCurrentDirectory();
-        Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory().FullName);
+        string before = Directory.GetCurrentDirectory(), folder = Directory.CreateTempSubdirectory().FullName;
+        Directory.SetCurrentDirectory(folder);
         try
         {
             Do("gencode");
@@ -317,6 +317,7 @@ public class GameTests
         finally
         {
             Directory.SetCurrentDirectory(before);
+            Directory.Delete(folder, true);
         }
     }
 }
