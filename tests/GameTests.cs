@@ -102,11 +102,11 @@ public class GameTests
         game.listAnimals[1, 1].animalType = game.listAnimals[x, y].animalType = 99;
         game.listAnimals[1, 1].gameObject.SendMessage("OnClick");
         game.listAnimals[x, y].gameObject.SendMessage("OnClick");
-        Assert.Equal(joined ? 10 : 0, game.wayParent.childCount);
+        Assert.Equal(joined ? 10 : 0, game.wayParent.Cast<Transform>().Count());
         Scene.Run(0.5f);
         Assert.Equal(joined ? "10" : "0", game.lbl_Score.text);
         Assert.Equal(joined ? 78 : 80, Tiles.Count);
-        Assert.Equal(0, game.wayParent.childCount);
+        Assert.Equal(0, game.wayParent.Cast<Transform>().Count());
     }
 
     [Fact]

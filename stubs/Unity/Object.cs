@@ -173,8 +173,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount => children.Count;
-
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
     }
 
