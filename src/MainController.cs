@@ -88,9 +88,6 @@ public class MainController : MonoBehaviour {
 
         ShowMessageStart(false);
 		InitAnimal ();
-		// Time limit is 2.5 seconds per pair, e.g. a 10x8 board has 40 pairs, giving 100 seconds;
-		// it is computed after InitAnimal because that call sets xDim and yDim.
-		maxTime = (xDim * yDim) / 2 * 2.5f;
 	}
 
 	//làm nhấp nháy nút watch video
@@ -181,6 +178,8 @@ public class MainController : MonoBehaviour {
 			xDim = 14;
 			yDim = 8;
 		}
+		// Time limit is 2.5 seconds per pair, e.g. a 10x8 board has 40 pairs, giving 100 seconds.
+		maxTime = (xDim * yDim) / 2 * 2.5f;
 		// The extra two rows and columns form the empty border used by path finding.
 		listAnimals = new AnimalItemController[xDim + 2, yDim + 2];
 		matchArray = new int[xDim + 2, yDim + 2];
@@ -746,14 +745,13 @@ public class MainController : MonoBehaviour {
 	}
 
 	void ScoreAnimation() {
-		// Stops every running tween, including the looping button and label effects, before
-		// starting the score count-up.
-		DOTween.KillAll (false);
+		// Stops the previous score count-up, if still running, before starting this one.
+		DOTween.Kill (lbl_Score);
 		// Counts up from the label's current number, so the label must always hold an integer
 		// string.
 		double curScore = double.Parse(lbl_Score.text);
 		
-		DOTween.To (() => curScore, X => curScore = X, score, 0.2f).OnUpdate (() => {
+		DOTween.To (() => curScore, X => curScore = X, score, 0.2f).SetTarget (lbl_Score).OnUpdate (() => {
 			lbl_Score.text = (int)curScore + "";
 		});
 	}

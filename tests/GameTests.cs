@@ -189,6 +189,26 @@ public class GameTests
     }
 
     [Fact]
+    public void TheWiderBoardFromLevelTenGetsTimeForItsPairs()
+    {
+        Do("start");
+        for (int step = 0; step < 2000 && Tiles.Count != 112; step++)
+        {
+            if (game.UI_NextLevel.activeSelf)
+                Do("next");
+            else if (game.list_item.Count == 0 || !Tiles.Contains(game.list_item[0]))
+                Do("wait 0.5");
+            else
+                MatchJoinablePair();
+        }
+        Assert.Equal("10 / 18", game.lbl_Level.text);
+        Assert.Equal(112, Tiles.Count);
+        // 56 pairs at 2.5 seconds each.
+        Do("wait 130");
+        Assert.False(game.UI_GameOver.activeSelf);
+    }
+
+    [Fact]
     public void RunningOutOfTimeEndsTheRoundAndReplayStartsOver()
     {
         Do("start");

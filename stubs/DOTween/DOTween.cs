@@ -11,6 +11,7 @@ namespace DG.Tweening
     {
         internal float duration;
         internal Action<float> apply;
+        internal object target;
         float elapsed;
         Action onComplete;
         Action onUpdate;
@@ -18,6 +19,12 @@ namespace DG.Tweening
         public Tween OnComplete(Action action)
         {
             onComplete = action;
+            return this;
+        }
+
+        public Tween SetTarget(object target)
+        {
+            this.target = target;
             return this;
         }
 
@@ -72,6 +79,12 @@ namespace DG.Tweening
         public static void KillAll(bool complete)
         {
             tweens.Clear();
+        }
+
+        /// <summary>Stops the tweens set on the given target where they stand.</summary>
+        public static void Kill(object target)
+        {
+            tweens.RemoveAll(tween => tween.target == target);
         }
 
         internal static Tween Play(float duration, Action<float> apply)
