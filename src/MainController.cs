@@ -876,8 +876,8 @@ public class MainController : MonoBehaviour {
         switch (obj)
         {
             case AdsManager.REWARDSTATE.DONE:
-                // A finished rewarded video adds two lives to the stored count.
-                maxLife = PlayerPrefs.GetInt("life") + 2;
+                // A finished rewarded video adds two lives to the stored count, 5 before the first round.
+                maxLife = PlayerPrefs.GetInt("life", 5) + 2;
                 PlayerPrefs.SetInt("life", maxLife);
                 API_WebGame.Instance.PUT_LOG("DONE_VIDEO", LOG_TYPE.TRACKING);
                 break;

@@ -288,9 +288,11 @@ public class GameTests
     [Fact]
     public void AWatchedVideoAddsTwoLives()
     {
-        Do("start");
         Do("video");
-        Assert.Equal(7, PlayerPrefs.GetInt("life"));
+        Do("start");
+        Assert.Equal("7", game.lbl_Life.text);
+        Do("video");
+        Assert.Equal(9, PlayerPrefs.GetInt("life"));
     }
 
     [Fact]
