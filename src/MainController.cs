@@ -237,7 +237,7 @@ public class MainController : MonoBehaviour {
 	}
 	//khởi tạo item 
 	void CreateAnimal(int x, int y, int type) {
-		GameObject animalItem = Instantiate(pfb_AnimalIcon, animalParent) as GameObject;
+		GameObject animalItem = Instantiate(pfb_AnimalIcon, animalParent);
 		animalItem.transform.localPosition = GetPositionAnimal(x, y);
 		AnimalItemController control = animalItem.GetComponent<AnimalItemController> ();
 		listAnimals [x, y] = control;
@@ -479,7 +479,7 @@ public class MainController : MonoBehaviour {
 	//Tao hình tuong ung neu mình chon thấy dc duong đi, bên ngoài
 	void CreateWay(int x, int y, WAY_LINE type) {
 		// The WAY_LINE value indexes pfb_ListWay, so the prefab order must follow the enum order.
-		GameObject wayItem = Instantiate(pfb_ListWay[(int) type], wayParent) as GameObject;
+		GameObject wayItem = Instantiate(pfb_ListWay[(int) type], wayParent);
 		wayItem.transform.localPosition = GetPositionAnimal (x, y);
 	}
 	//xóa 2 phần tử
