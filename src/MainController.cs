@@ -443,8 +443,7 @@ public class MainController : MonoBehaviour {
 			//Tao thanh phan di chuyen theo chieu doc
 			else if ((yWay [i - 1] < yWay[i] && yWay[i + 1] > yWay[i])
 				|| (yWay [i - 1] > yWay[i] && yWay[i + 1] < yWay[i])) {
-				// WAY_LINE value 0 is compared directly here, unlike the named cases above.
-				if (currentWayLine == WAY_LINE.COUNT || currentWayLine == 0) {
+				if (currentWayLine == WAY_LINE.COUNT || currentWayLine == WAY_LINE.VERTICAL) {
 					CreateWay (xWay [i], yWay [i], WAY_LINE.VERTICAL);
 					currentWayLine = WAY_LINE.VERTICAL;
 				} else if (currentWayLine == WAY_LINE.BOT_TO_RIGHT || currentWayLine == WAY_LINE.RIGHT_TO_TOP || currentWayLine == WAY_LINE.VERTICAL_LEFT) {
