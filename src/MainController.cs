@@ -17,13 +17,13 @@ public class MainController : MonoBehaviour {
 	float timeCounting = 0;
 	int score = 0;
 	public bool isGameStart;
-	int maxLife = 1;
+	int life = 1;
 	int currentLevel = 1;
 	int maxLevel = 18;
 	long lastSuccess;
 	int bonus;
 	bool isHint;
-	bool isMusic;
+	bool isMute;
 	bool isClickHint;
 	public GAME_MODE	gameMode;
 
@@ -67,12 +67,12 @@ public class MainController : MonoBehaviour {
         API_WebGame.Instance.PUT_LOG("PLAY GAME", LOG_TYPE.TRACKING);
         SingletonObject<AdsManager>.instance.SetCallbackUnityAds(OnRewardUnityCallback);
 		if (PlayerPrefs.GetInt ("music", 1) == 0) {
-			isMusic = true;
+			isMute = true;
 			SoundManager.Instance.sound.mute = true;
 			SoundManager.Instance.music.mute = true;
 			music_on.SetActive (false);
 		} else {
-			isMusic = false;
+			isMute = false;
 			SoundManager.Instance.sound.mute = false;
 			SoundManager.Instance.music.mute = false;
 			music_on.SetActive (true);
@@ -126,7 +126,7 @@ public class MainController : MonoBehaviour {
 		if (!PlayerPrefs.HasKey ("life")) {
 			PlayerPrefs.SetInt ("life", 5);
 		}
-		maxLife = PlayerPrefs.GetInt ("life");
+		life = PlayerPrefs.GetInt ("life");
 		currentLevel = 1;
 		bonus = 1;
 		isGameStart = true;
@@ -579,8 +579,8 @@ public class MainController : MonoBehaviour {
 			// Leftover whole seconds score 10 each, e.g. 30 seconds left adds 300.
 			score += (((int)maxTime - (int) timeCounting) * 10);
 			currentLevel++;
-			maxLife = PlayerPrefs.GetInt ("life") + 1;
-			PlayerPrefs.SetInt ("life", maxLife);
+			life = PlayerPrefs.GetInt ("life") + 1;
+			PlayerPrefs.SetInt ("life", life);
 			count_hint = PlayerPrefs.GetInt ("count_hint") + 2;
 			PlayerPrefs.SetInt ("count_hint", count_hint);
 			DOTween.To(() => spr_FGTimer.fillAmount, X => spr_FGTimer.fillAmount = X, 0, 0.2f);
@@ -730,9 +730,9 @@ public class MainController : MonoBehaviour {
 		listAnimals [x1, y1] = listAnimals [x2, y2];
 		listAnimals [x2, y2] = temp;
 
-		int temp2 = matchArray [x1, y1];
+		int tempType = matchArray [x1, y1];
 		matchArray [x1, y1] = matchArray [x2, y2];
-		matchArray [x2, y2] = temp2;
+		matchArray [x2, y2] = tempType;
 
 		if (listAnimals [x1, y1] != null) {
 			listAnimals [x1, y1].MoveTo (x1, y1);
@@ -775,8 +775,8 @@ public class MainController : MonoBehaviour {
             return;
         }
         SoundManager.Instance.PlaySFX(5);
-		maxLife = PlayerPrefs.GetInt ("life") - 1;
-		PlayerPrefs.SetInt ("life", maxLife);
+		life = PlayerPrefs.GetInt ("life") - 1;
+		PlayerPrefs.SetInt ("life", life);
 		lbl_Life.text = PlayerPrefs.GetInt ("life") + "";
 		List<AnimalItemController> listTotalAnimal = new List<AnimalItemController> ();
 		for (int i = 1; i < xDim + 2; i++) {
@@ -845,8 +845,8 @@ public class MainController : MonoBehaviour {
 	}
 
 	public void MusicOnOff() {
-		isMusic = !isMusic;
-		if (isMusic) {
+		isMute = !isMute;
+		if (isMute) {
 			// Stored value 0 means muted and 1 means sound on; Start reads the same key with 1 as
 			// default.
 			PlayerPrefs.SetInt ("music", 0);
@@ -876,8 +876,8 @@ public class MainController : MonoBehaviour {
         {
             case AdsManager.REWARDSTATE.DONE:
                 // A finished rewarded video adds two lives to the stored count, 5 before the first round.
-                maxLife = PlayerPrefs.GetInt("life", 5) + 2;
-                PlayerPrefs.SetInt("life", maxLife);
+                life = PlayerPrefs.GetInt("life", 5) + 2;
+                PlayerPrefs.SetInt("life", life);
                 API_WebGame.Instance.PUT_LOG("DONE_VIDEO", LOG_TYPE.TRACKING);
                 break;
             case AdsManager.REWARDSTATE.SKIP:
