@@ -3,7 +3,7 @@ using System.IO;
 using GoogleMobileAds.Api;
 
 /// <summary>
-/// Adds a "GameSetting" entry to the Create menu so the asset can be made in the editor.
+/// Adds an "ADS_Ranking" entry to the Create menu that makes a "GameSetting" asset in the editor.
 /// </summary>
 [CreateAssetMenu(fileName = "GameSetting", menuName = "ADS_Ranking", order = 1)]
 public class GameSetting : ScriptableObject

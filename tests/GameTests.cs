@@ -12,7 +12,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each job of shared/JOBS.md, then the rules they rest on, through the example's scene and commands.
+/// Each job of the game, then the rules they rest on, through the example's scene and commands.
 /// </summary>
 public class GameTests
 {
@@ -106,7 +106,7 @@ public class GameTests
         Scene.Run(0.5f);
         Assert.Equal(joined ? "10" : "0", game.lbl_Score.text);
         Assert.Equal(joined ? 78 : 80, Tiles.Count);
-        Assert.Equal(0, game.wayParent.Cast<Transform>().Count());
+        Assert.Empty(game.wayParent.Cast<Transform>());
     }
 
     [Fact]
